@@ -1003,10 +1003,10 @@ namespace SerialCommunication
                     selectedDNPGrd = dgvAEnrg;
                     break;
                 case 4:
-                    selectedDNPGrd = dgvAStat;
+                    selectedDNPGrd = dgvACntr;
                     break;
                 case 5:
-                    selectedDNPGrd = dgvACntr;
+                    selectedDNPGrd = dgvAStat;
                     break;
                 case 6:
                     selectedDNPGrd = dgvAMisc;
@@ -1085,10 +1085,10 @@ namespace SerialCommunication
                                 continue;
                             num = dp.Index + 1;
                         }
-                        dgView.Rows[e.RowIndex].Cells[2].Value = num;
+                        dgView.Rows[e.RowIndex].Cells[2].Value = (byte)num;
                         return;
                     }
-                    dgView.Rows[e.RowIndex].Cells[2].Value = 0;
+                    dgView.Rows[e.RowIndex].Cells[2].Value = (byte)0;
                 }
             }
         }
@@ -1126,16 +1126,25 @@ namespace SerialCommunication
                             }
                         }
                         
-                        dgView.Rows[e.RowIndex].Cells[2].Value = num;
+                        dgView.Rows[e.RowIndex].Cells[2].Value = (byte)num;
                         return;
                     }
-                    dgView.Rows[e.RowIndex].Cells[2].Value = 0;
+                    dgView.Rows[e.RowIndex].Cells[2].Value = (byte)0;
                 }
             }
         }
 
         private void howToToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            MessageBox.Show(
+                "1. Choose Serial or Network from the Connection Type menu, enter the COM port, or the IP address and port, and click Connect.\n\n" +
+                "2. Tick Select on each point the device is to report: it gets the next free index. Tick Class 1, 2 or 3 on a selected point, " +
+                "and type another index where needed (0 to 255; nonzero indexes are unique and no larger than the number of selected points). " +
+                "Drag a row to change the order the points are sent in.\n\n" +
+                "3. Set the dead band, minimum events and notification delay of each class on the Unsolicited Responses tab.\n\n" +
+                "4. Click Write to send the set-up to the device, or Read to read back the points of the shown tab.\n\n" +
+                "5. The Data menu saves the set-up to a CSV file, loads one back, or clears all.",
+                "Help");
         }
 
         protected override void Dispose(bool disposing)
@@ -1761,6 +1770,8 @@ namespace SerialCommunication
             grid.MultiSelect = false;
             grid.Name = name;
             grid.RowHeadersVisible = false;
+            // A whole row is selected, so SelectedRows holds the row that OnMouseMove drags.
+            grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             grid.Size = size;
             grid.TabIndex = tabIndex;
             grid.Tag = tag;

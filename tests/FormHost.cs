@@ -117,12 +117,6 @@ namespace DNPModule.Tests
         public static object Invoke(object target, string method, params object[] args) =>
             target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
 
-        public bool Said(string message)
-        {
-            lock (Messages)
-                return Messages.Contains(message);
-        }
-
         public static T WaitFor<T>(Func<T> value)
         {
             for (int i = 0; i < 200; i++)

@@ -194,7 +194,8 @@ namespace SerialCommunication
 
         /// <summary>
         /// Reply headers are read with the data type at offset 2 and the point type at offset 3,
-        /// the reverse of BytesfromDNP. Header fields beyond the array's length stay 0.
+        /// the reverse of BytesfromDNP. Header fields beyond the array's length stay 0. A frame
+        /// whose checksum fails comes back empty, with byte_count 0 and data null.
         /// </summary>
         public static DNP_MSG_TYPE DNPfromBytes(byte[] arg)
         {
@@ -205,6 +206,10 @@ namespace SerialCommunication
                 if (checksum == arg[arg[0] - 1])
                 {
                     DNP_response.byte_count = arg[0];
+                }
+                else
+                {
+                    return DNP_response;
                 }
 
                 try

@@ -65,6 +65,11 @@ namespace DNPModule.Tests
             var point = msg[0];
             Assert.Equal(new byte[] { 4, 9, 3, 2 }, new[] { point.PointType, point.PointNo, point.ClassType, point.Index });
             Assert.Equal(DATATYPE.ANALOG_INPUTS, point.DNPType);
+
+            reply[6] ^= 0x10;
+            msg = DNPData.DNPfromBytes(reply);
+            Assert.Null(msg.data);
+            Assert.Equal(0, msg.byte_count);
         }
 
         [Fact]

@@ -775,9 +775,10 @@ namespace SerialCommunication
             }
             else
             {
+                IPAddress ipAddress = null;
                 try
                 {
-                    IPAddress ipAddress = System.Net.IPAddress.Parse(txtIPAddress.Text);
+                    ipAddress = System.Net.IPAddress.Parse(txtIPAddress.Text);
                 }
                 catch (Exception)
                 {
@@ -787,7 +788,9 @@ namespace SerialCommunication
                 if (!netUtil.Connected())
                 {
                     SetStatus("Connecting");
-                    if (netUtil.connectPort(txtIPAddress.Text, int.Parse(txtPortNet.Text)))
+                    // A malformed address or a non-numeric port fails with no connection tried.
+                    int port;
+                    if (ipAddress != null && int.TryParse(txtPortNet.Text, out port) && netUtil.connectPort(txtIPAddress.Text, port))
                     {
                         btnConnect.Text = "Disconnect";
                         SetStatus("Connected");

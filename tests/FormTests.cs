@@ -246,6 +246,11 @@ namespace DNPModule.Tests
                 host.Click("btnConnect");
                 Assert.Equal("Connection failed", host.Status);
                 Assert.Equal(new[] { "Invalid IPAddress." }, host.Messages);
+
+                host.Do(() => host.Get<TextBox>("txtIPAddress").Text = "127.0.0.1");
+                host.Do(() => host.Get<TextBox>("txtPortNet").Text = "");
+                host.Click("btnConnect");
+                Assert.Equal("Connection failed", host.Status);
                 Assert.False(host.Read(() => host.Get<Button>("btnWrite").Enabled || host.Get<Button>("btnRead").Enabled));
             }
         }

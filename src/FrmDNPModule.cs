@@ -282,7 +282,8 @@ namespace SerialCommunication
         /// Each line is type, category, description, point type, point number, class, selected,
         /// index, the order TSBSave writes. Missing or unparsable type, class and index fields
         /// become 0. Point type and point number go through byte.Parse, so a non-number or a value
-        /// above 255 throws and ends the load; exceptions propagate to the caller.
+        /// above 255 throws and ends the load; exceptions propagate to the caller once the file is
+        /// closed.
         /// </summary>
         private void LoadDataFromCSV(String fileName)
         {
@@ -291,64 +292,69 @@ namespace SerialCommunication
 
             List<DNPData> dataList = new List<DNPData>();
 
-            // only load what is initially necessary
-            while (!reader.EndOfStream)
+            try
             {
-                String data = reader.ReadLine();
-                String[] dataPoints = data.Split(',');
+                // only load what is initially necessary
+                while (!reader.EndOfStream)
+                {
+                    String data = reader.ReadLine();
+                    String[] dataPoints = data.Split(',');
 
-                DNPData dnp = new DNPData();
+                    DNPData dnp = new DNPData();
 
-                int pos = 0;
+                    int pos = 0;
 
-                // DNP Data Type
-                if (dataPoints.Length > 0) { int.TryParse(dataPoints[0],out pos); }
-                // Convert.ToByte throws OverflowException for values below 0 or above 255.
-                dnp.DNPType = (DATATYPE)Convert.ToByte(pos);
+                    // DNP Data Type
+                    if (dataPoints.Length > 0) { int.TryParse(dataPoints[0],out pos); }
+                    // Convert.ToByte throws OverflowException for values below 0 or above 255.
+                    dnp.DNPType = (DATATYPE)Convert.ToByte(pos);
 
-                // Category
-                if (dataPoints.Length > 1) {
-                    dnp.Category = dataPoints[1];
+                    // Category
+                    if (dataPoints.Length > 1) {
+                        dnp.Category = dataPoints[1];
+                    }
+
+                    // Description
+                    if (dataPoints.Length > 2) {
+                        dnp.Description = dataPoints[2];
+                    }
+                    // PointType
+                    if (dataPoints.Length > 3) {
+                        dnp.PointType = byte.Parse(dataPoints[3]);
+                    }
+                    // PointNo
+                    if (dataPoints.Length > 4) {
+                        dnp.PointNo = byte.Parse(dataPoints[4]);
+                    } 
+
+                    pos = 0;
+                    // Class Type
+                    if (dataPoints.Length > 5) { int.TryParse(dataPoints[5],out pos); }
+                    // A nonzero class selects the point unless column 6 says otherwise. Example:
+                    // "1,Meter,desc,3,4,2" loads ClassType 2 and Selected true; appending ",False"
+                    // leaves it unselected.
+                    if (pos != 0) dnp.Selected = true;
+                    dnp.ClassType = Convert.ToByte(pos);
+
+                    // Selected Values
+                    if (dataPoints.Length > 6) {
+                        // bool.Parse accepts True or False in any case, which is what TSBSave writes.
+                        // Any other text throws.
+                        dnp.Selected = bool.Parse(dataPoints[6]);
+                    } 
+                    pos = 0;
+                    // Response Index
+                    if (dataPoints.Length > 7) { int.TryParse(dataPoints[7],out pos); }
+                    dnp.Index = Convert.ToByte(pos);
+                    dataList.Add(dnp);
                 }
-
-                // Description
-                if (dataPoints.Length > 2) {
-                    dnp.Description = dataPoints[2];
-                }
-                // PointType
-                if (dataPoints.Length > 3) {
-                    dnp.PointType = byte.Parse(dataPoints[3]);
-                }
-                // PointNo
-                if (dataPoints.Length > 4) {
-                    dnp.PointNo = byte.Parse(dataPoints[4]);
-                } 
-
-                pos = 0;
-                // Class Type
-                if (dataPoints.Length > 5) { int.TryParse(dataPoints[5],out pos); }
-                // A nonzero class selects the point unless column 6 says otherwise. Example:
-                // "1,Meter,desc,3,4,2" loads ClassType 2 and Selected true; appending ",False"
-                // leaves it unselected.
-                if (pos != 0) dnp.Selected = true;
-                dnp.ClassType = Convert.ToByte(pos);
-
-                // Selected Values
-                if (dataPoints.Length > 6) {
-                    // bool.Parse accepts True or False in any case, which is what TSBSave writes.
-                    // Any other text throws.
-                    dnp.Selected = bool.Parse(dataPoints[6]);
-                } 
-                pos = 0;
-                // Response Index
-                if (dataPoints.Length > 7) { int.TryParse(dataPoints[7],out pos); }
-                dnp.Index = Convert.ToByte(pos);
-                dataList.Add(dnp);
             }
-
-            reader.Close();
-            reader.Dispose();
-            reader = null;
+            finally
+            {
+                reader.Close();
+                reader.Dispose();
+                reader = null;
+            }
 
             // bind grid views with the updated collection
 
@@ -906,9 +912,16 @@ namespace SerialCommunication
             ofd.Filter = "CSV | *.csv";
             if (ofd.ShowDialog() == DialogResult.OK)
             {
-                // Only updates points already held by the grids; see UpdateDGViews.
-                LoadDataFromCSV(ofd.FileName);
-                SetStatus("Data loaded");
+                try
+                {
+                    // Only updates points already held by the grids; see UpdateDGViews.
+                    LoadDataFromCSV(ofd.FileName);
+                    SetStatus("Data loaded");
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
         }
 

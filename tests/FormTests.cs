@@ -200,6 +200,13 @@ namespace DNPModule.Tests
                     Assert.Equal("Data loaded", host.Status);
                     var selected = host.Grids.SelectMany(FormHost.RefList).Where(p => p.Selected).Select(p => p.Description + p.ClassType + p.Index);
                     Assert.Equal(new[] { "Input 121", "Reset Counter31" }, selected);
+
+                    host.Click("TSBClear");
+                    File.WriteAllText(file, "1,Binary Inputs,Input 1,x,1,2,True,1");
+                    host.FileName = file;
+                    host.Click("TSBLoad");
+                    Assert.Equal("Data cleared", host.Status);
+                    Assert.Single(host.Messages);
                 }
             }
             finally

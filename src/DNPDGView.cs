@@ -143,7 +143,7 @@ namespace SerialCommunication
             }
             else
             {
-                if (result > 255)
+                if (result < 0 || result > 255)
                 {
                     e.Cancel = true;
                     System.Windows.Forms.MessageBox.Show("Value must be between 0 and 255");

@@ -117,10 +117,11 @@ namespace SerialCommunication
 
                 // Layout is a 5-byte header, then 4 bytes per point, then 1 checksum byte. For
                 // example, 3 points give 6 + 12 = 18 bytes, with the checksum at offset 17.
-                // byte_count fits in a byte only up to 62 points.
+                // byte_count fits in a byte only up to 62 points. More overflow, and null is
+                // returned.
                 DNP_MSG_TYPE message = new DNP_MSG_TYPE()
                 {
-                    byte_count = (byte)(6 + (num * 4)),
+                    byte_count = checked((byte)(6 + (num * 4))),
                     checksum = 0,
                     command = (byte)Command,
                     number_of_points = (byte)num,

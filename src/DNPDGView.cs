@@ -38,7 +38,7 @@ namespace SerialCommunication
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Error init: " + ex.Message.ToString());
+                MessageBox.Show("Error init: " + ex.Message);
             }
         }
 
@@ -135,10 +135,10 @@ namespace SerialCommunication
             int result;
             // Empty text fails to parse, so the cell cannot be left blank. Undo restores the text
             // from before the last edit.
-            if (int.TryParse(Convert.ToString(tb.Text), out result) == false)
+            if (int.TryParse(tb.Text, out result) == false)
             {
                 e.Cancel = true;
-                System.Windows.Forms.MessageBox.Show("Value must be between 0 and 255");
+                MessageBox.Show("Value must be between 0 and 255");
                 tb.Undo();
             }
             else
@@ -146,7 +146,7 @@ namespace SerialCommunication
                 if (result < 0 || result > 255)
                 {
                     e.Cancel = true;
-                    System.Windows.Forms.MessageBox.Show("Value must be between 0 and 255");
+                    MessageBox.Show("Value must be between 0 and 255");
                     tb.Undo();
                 }
             }

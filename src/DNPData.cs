@@ -139,7 +139,7 @@ namespace SerialCommunication
             }
             catch (Exception ex)
             {
-                MessageBox.Show("CreatePacket: " + ex.Message.ToString());
+                MessageBox.Show("CreatePacket: " + ex.Message);
             }
             return null;
         }
@@ -187,7 +187,7 @@ namespace SerialCommunication
             }
             catch (Exception ex)
             {
-                MessageBox.Show("BytesfromDNP: " + ex.Message.ToString());
+                MessageBox.Show("BytesfromDNP: " + ex.Message);
             }
 
             return buffer;
@@ -256,12 +256,12 @@ namespace SerialCommunication
                     StackFrame frame = st.GetFrame(0);
                     int line = frame.GetFileLineNumber();
                     string innerData = ex.InnerException != null ? ex.InnerException.Data.ToString() : "";
-                    MessageBox.Show("Read portion of DNPfromBytes: " + ex.Message.ToString() + " len: " + arg.Length + innerData + " ln: " + line);
+                    MessageBox.Show("Read portion of DNPfromBytes: " + ex.Message + " len: " + arg.Length + innerData + " ln: " + line);
                 }
             }
             catch (Exception ex)
             {
-                MessageBox.Show("DNPfromBytes: " + ex.Message.ToString());
+                MessageBox.Show("DNPfromBytes: " + ex.Message);
             }
 
             return DNP_response;
@@ -298,7 +298,7 @@ namespace SerialCommunication
             }
             catch (Exception ex)
             {
-                MessageBox.Show("chcksum_calc: " + ex.Message.ToString());
+                MessageBox.Show("chcksum_calc: " + ex.Message);
             }
 
             return 0;

@@ -435,7 +435,7 @@ namespace SerialCommunication
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Error reading data: " + ex.Message.ToString());
+                MessageBox.Show("Error reading data: " + ex.Message);
             }
         }
 
@@ -606,7 +606,7 @@ namespace SerialCommunication
             {
                 // This path never posts "Finished sending data", so Write stays disabled until a
                 // later successful connect enables it.
-                MessageBox.Show("Error sending all data: " + ex.Message.ToString());
+                MessageBox.Show("Error sending all data: " + ex.Message);
             }
         }
 
@@ -697,7 +697,7 @@ namespace SerialCommunication
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -708,7 +708,7 @@ namespace SerialCommunication
             // grid already holds.
             if (!dgvwList.Contains(dgView))
             {
-                dgView.InitView(datalist.Select(x => x).Where(predicate).ToList());
+                dgView.InitView(datalist.Where(predicate).ToList());
                 dgvwList.Add(dgView);
             }
             else
@@ -784,7 +784,7 @@ namespace SerialCommunication
                 IPAddress ipAddress = null;
                 try
                 {
-                    ipAddress = System.Net.IPAddress.Parse(txtIPAddress.Text);
+                    ipAddress = IPAddress.Parse(txtIPAddress.Text);
                 }
                 catch (Exception)
                 {
@@ -1042,7 +1042,7 @@ namespace SerialCommunication
         {
             TextBox textBox = (TextBox)sender;
             int num;
-            if (!int.TryParse(Convert.ToString(textBox.Text), out num))
+            if (!int.TryParse(textBox.Text, out num))
             {
                 e.Cancel = true;
                 MessageBox.Show("Value must be between 0 and 255");

@@ -106,21 +106,21 @@ namespace SerialCommunication
         {
             // Editing controls are reused across cells. Detaching first stops handlers stacking up
             // and keeps the digit filter off other columns.
-            e.Control.KeyPress -= Column1_KeyPress;
-            e.Control.Validating -= Column1_Validating;
-            if (CurrentCell.ColumnIndex == 2) //Desired Column
+            e.Control.KeyPress -= IndexColumn_KeyPress;
+            e.Control.Validating -= IndexColumn_Validating;
+            if (CurrentCell.ColumnIndex == 2) // the Index column
             {
                 var tb = e.Control as TextBox;
                 if (tb != null)
                 {
-                    tb.KeyPress += Column1_KeyPress;
-                    tb.Validating += Column1_Validating;
+                    tb.KeyPress += IndexColumn_KeyPress;
+                    tb.Validating += IndexColumn_Validating;
                 }
             }
             base.OnEditingControlShowing(e);
         }
 
-        private void Column1_KeyPress(object sender, KeyPressEventArgs e)
+        private void IndexColumn_KeyPress(object sender, KeyPressEventArgs e)
         {
             // Lets through only digits and control keys such as Backspace.
             if (Char.IsControl(e.KeyChar) == false && Char.IsDigit(e.KeyChar) == false)
@@ -129,7 +129,7 @@ namespace SerialCommunication
             }
         }
 
-        private void Column1_Validating(object sender, CancelEventArgs e)
+        private void IndexColumn_Validating(object sender, CancelEventArgs e)
         {
             var tb = (TextBox)sender;
             int result;

@@ -477,7 +477,7 @@ namespace SerialCommunication
         /// <summary>
         /// Binary inputs, binary outputs, analog outputs and counters each have their own index
         /// space. The seven analog input grids share one, matching the scan in
-        /// dgvAMet_CellValueChanged. Checking stops at the first failing group.
+        /// dgvAnalogInputs_CellValueChanged. Checking stops at the first failing group.
         /// </summary>
         private bool validateGridIndexes()
         {
@@ -1109,7 +1109,7 @@ namespace SerialCommunication
             }
         }
 
-        private void dgvAMet_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        private void dgvAnalogInputs_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
             // no harm in having update the index in large collections
             DNPDGView dgView = (DNPDGView)sender;
@@ -1641,25 +1641,25 @@ namespace SerialCommunication
             InitGrid(dgvBOutputs, "dgvBOutputs", new Point(3, 3), new Size(611, 296), 0, "Binary Outputs", dgvSingles_CellValueChanged,
                 dataGridViewCheckBoxColumn1, "dataGridViewCheckBoxColumn1", dataGridViewTextBoxColumn1, "dataGridViewTextBoxColumn1", colIndexBin, "colIndexBin",
                 dataGridViewCheckBoxColumn2, "dataGridViewCheckBoxColumn2", dataGridViewCheckBoxColumn3, "dataGridViewCheckBoxColumn3", dataGridViewCheckBoxColumn4, "dataGridViewCheckBoxColumn4");
-            InitGrid(dgvAMet, "dgvAMet", new Point(3, 3), new Size(597, 264), 1, "Analog Inputs", dgvAMet_CellValueChanged,
+            InitGrid(dgvAMet, "dgvAMet", new Point(3, 3), new Size(597, 264), 1, "Analog Inputs", dgvAnalogInputs_CellValueChanged,
                 dataGridViewCheckBoxColumn5, "dataGridViewCheckBoxColumn5", dataGridViewTextBoxColumn2, "dataGridViewTextBoxColumn2", colIndexMeter, "colIndexMeter",
                 dataGridViewCheckBoxColumn6, "dataGridViewCheckBoxColumn6", dataGridViewCheckBoxColumn7, "dataGridViewCheckBoxColumn7", dataGridViewCheckBoxColumn8, "dataGridViewCheckBoxColumn8");
-            InitGrid(dgvADem, "dgvADem", new Point(3, 3), new Size(597, 264), 2, "Analog Inputs", dgvAMet_CellValueChanged,
+            InitGrid(dgvADem, "dgvADem", new Point(3, 3), new Size(597, 264), 2, "Analog Inputs", dgvAnalogInputs_CellValueChanged,
                 dataGridViewCheckBoxColumn17, "dataGridViewCheckBoxColumn17", dataGridViewTextBoxColumn5, "dataGridViewTextBoxColumn5", colIndexDemand, "colIndexDemand",
                 dataGridViewCheckBoxColumn18, "dataGridViewCheckBoxColumn18", dataGridViewCheckBoxColumn19, "dataGridViewCheckBoxColumn19", dataGridViewCheckBoxColumn20, "dataGridViewCheckBoxColumn20");
-            InitGrid(dgvAHrm, "dgvAHrm", new Point(0, 0), new Size(603, 270), 1, "Analog Inputs", dgvAMet_CellValueChanged,
+            InitGrid(dgvAHrm, "dgvAHrm", new Point(0, 0), new Size(603, 270), 1, "Analog Inputs", dgvAnalogInputs_CellValueChanged,
                 dataGridViewCheckBoxColumn21, "dataGridViewCheckBoxColumn21", dataGridViewTextBoxColumn6, "dataGridViewTextBoxColumn6", colIndexHarm, "colIndexHarm",
                 dataGridViewCheckBoxColumn22, "dataGridViewCheckBoxColumn22", dataGridViewCheckBoxColumn23, "dataGridViewCheckBoxColumn23", dataGridViewCheckBoxColumn24, "dataGridViewCheckBoxColumn24");
-            InitGrid(dgvAEnrg, "dgvAEnrg", new Point(0, 0), new Size(603, 270), 1, "Analog Inputs", dgvAMet_CellValueChanged,
+            InitGrid(dgvAEnrg, "dgvAEnrg", new Point(0, 0), new Size(603, 270), 1, "Analog Inputs", dgvAnalogInputs_CellValueChanged,
                 dataGridViewCheckBoxColumn25, "dataGridViewCheckBoxColumn25", dataGridViewTextBoxColumn7, "dataGridViewTextBoxColumn7", colIndexEnergy, "colIndexEnergy",
                 dataGridViewCheckBoxColumn26, "dataGridViewCheckBoxColumn26", dataGridViewCheckBoxColumn27, "dataGridViewCheckBoxColumn27", dataGridViewCheckBoxColumn28, "dataGridViewCheckBoxColumn28");
-            InitGrid(dgvACntr, "dgvACntr", new Point(0, 0), new Size(603, 270), 1, "Analog Inputs", dgvAMet_CellValueChanged,
+            InitGrid(dgvACntr, "dgvACntr", new Point(0, 0), new Size(603, 270), 1, "Analog Inputs", dgvAnalogInputs_CellValueChanged,
                 dataGridViewCheckBoxColumn29, "dataGridViewCheckBoxColumn29", dataGridViewTextBoxColumn8, "dataGridViewTextBoxColumn8", colIndexanalCounters, "colIndexanalCounters",
                 dataGridViewCheckBoxColumn30, "dataGridViewCheckBoxColumn30", dataGridViewCheckBoxColumn31, "dataGridViewCheckBoxColumn31", dataGridViewCheckBoxColumn32, "dataGridViewCheckBoxColumn32");
-            InitGrid(dgvAStat, "dgvAStat", new Point(0, 0), new Size(603, 270), 1, "Analog Inputs", dgvAMet_CellValueChanged,
+            InitGrid(dgvAStat, "dgvAStat", new Point(0, 0), new Size(603, 270), 1, "Analog Inputs", dgvAnalogInputs_CellValueChanged,
                 dataGridViewCheckBoxColumn33, "dataGridViewCheckBoxColumn33", dataGridViewTextBoxColumn9, "dataGridViewTextBoxColumn9", colIndexStatus, "colIndexStatus",
                 dataGridViewCheckBoxColumn34, "dataGridViewCheckBoxColumn34", dataGridViewCheckBoxColumn35, "dataGridViewCheckBoxColumn35", dataGridViewCheckBoxColumn36, "dataGridViewCheckBoxColumn36");
-            InitGrid(dgvAMisc, "dgvAMisc", new Point(0, 0), new Size(603, 270), 1, "Analog Inputs", dgvAMet_CellValueChanged,
+            InitGrid(dgvAMisc, "dgvAMisc", new Point(0, 0), new Size(603, 270), 1, "Analog Inputs", dgvAnalogInputs_CellValueChanged,
                 dataGridViewCheckBoxColumn37, "dataGridViewCheckBoxColumn37", dataGridViewTextBoxColumn10, "dataGridViewTextBoxColumn10", colIndexMisc, "colIndexMisc",
                 dataGridViewCheckBoxColumn38, "dataGridViewCheckBoxColumn38", dataGridViewCheckBoxColumn39, "dataGridViewCheckBoxColumn39", dataGridViewCheckBoxColumn40, "dataGridViewCheckBoxColumn40");
             InitGrid(dgvAOutputs, "dgvAOutputs", new Point(3, 3), new Size(611, 296), 0, "Analog Outputs", dgvSingles_CellValueChanged,
